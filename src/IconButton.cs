@@ -1,0 +1,7 @@
+using UnityEngine.UI;
+
+public class IconButton : Button {
+	public void SetInteractable(bool value){
+		interactable = value;
+	}
+}

@@ -1,0 +1,5 @@
+public class ScoreData {
+	public int UserID;
+	public string Alias;
+	public int Points;
+}

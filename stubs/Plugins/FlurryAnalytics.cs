@@ -1,0 +1,14 @@
+// Analytics stand-in (not the plug-in): logs the session and the events.
+using UnityEngine;
+
+namespace Prime31 {
+	public static class FlurryAnalytics {
+		public static void startSession(string apiKey, bool sendCrashReports){
+			Debug.Log("Analytics: session started");
+		}
+
+		public static void logEvent(string eventName, bool isTimed){
+			Debug.Log("Analytics: " + eventName);
+		}
+	}
+}
