@@ -4,7 +4,7 @@ using UnityEngine;
 namespace Prime31 {
 	public static class FlurryAnalytics {
 		public static void startSession(string apiKey, bool sendCrashReports){
-			Debug.Log("Analytics: session started");
+			Debug.Log("Analytics: session started with key " + apiKey);
 		}
 
 		public static void logEvent(string eventName, bool isTimed){
