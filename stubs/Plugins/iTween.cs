@@ -6,7 +6,7 @@ using System.Collections;
 using UnityEngine;
 
 public class iTween : MonoBehaviour {
-	public enum EaseType { linear, easeOutCirc }
+	public enum EaseType { easeOutCirc }
 
 	private Hashtable args;
 	private bool move;
