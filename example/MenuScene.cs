@@ -18,7 +18,7 @@ public static class MenuScene {
 	private static readonly string[] hidden = { "highscoreContainer", "startGameContainer", "cardsContainer", "settingsContainer",
 		"creditsContainer", "nameChangeContainer", "levelLoadingContainer", "generalActivityIndicator", "rateAppOverlay",
 		"unicornSpeechBubble", "highScoreActivity", "cardsActivityIndicator", "nameChangeActivity", "friendsOptions",
-		"cardDetailsPanel", "highlight", "dialog" };
+		"cardDetailsPanel", "highlight", "dialog", "prefabs" };
 	private static readonly Dictionary<string, Type[]> components = new Dictionary<string, Type[]> {
 		{ "unicornSpeechBubble", new[]{ typeof(ContentSizeFitter), typeof(Animator) } }, { "cardsTable", new[]{ typeof(GridLayoutGroup) } },
 		{ "cardDetailsPanel", new[]{ typeof(Button), typeof(CardDetailsController) } }, { "cardPrefab", new[]{ typeof(CardUIController) } },
@@ -59,7 +59,6 @@ public static class MenuScene {
 		MenuScreenController menu = root.AddComponent<MenuScreenController>();
 		root.AddComponent<AudioSource>();
 		GameObject prefabs = Child(new GameObject("prefabs"), root.transform);
-		prefabs.SetActive(false);
 		DialogManager dialogs = Child(new GameObject("dialogManager"), root.transform).AddComponent<DialogManager>();
 		Wire(dialogs);
 		dialogs.titleTxt.transform.SetParent(dialogs.dialog.transform);
