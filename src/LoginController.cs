@@ -36,7 +36,7 @@ public class LoginController : MonoBehaviour {
 
 		bool isNewUser = UserService.Instance.IsNewUser();
 		if(!isNewUser && user.Mode == UserInfo.LoginMode.Manual){
-			bool known = user.IsOnline && UserService.Instance.GetUserID(user.UserName, user.Mode) == user.UserID;
+			bool known = IsKnownOnServer(user);
 			Debug.Log("Login: manual user " + (known ? "verified" : "not verified"));
 			(known ? manualLoginSuccess : manualLoginFailed)();
 			yield break;
@@ -57,13 +57,17 @@ public class LoginController : MonoBehaviour {
 			(registered ? socialRegisterSuccess : socialRegisterFailed)();
 		}
 		else{
-			bool known = signedIn.Value && user.IsOnline && UserService.Instance.GetUserID(user.UserName, user.Mode) == user.UserID;
+			bool known = signedIn.Value && IsKnownOnServer(user);
 			Debug.Log("Login: social user " + (known ? "verified" : "not verified"));
 			(known ? socialLoginSuccess : socialLoginFailed)();
 		}
 		if(signedIn.Value){
 			Social.localUser.LoadFriends((bool success) => friendsLoaded());
 		}
+	}
+
+	private bool IsKnownOnServer(UserInfo user){
+		return user.IsOnline && UserService.Instance.GetUserID(user.UserName, user.Mode) == user.UserID;
 	}
 
 	/// <summary>

@@ -182,7 +182,7 @@ namespace UnityEngine {
 
 	public class MonoBehaviour : Behaviour {
 		internal bool awoken, started;
-		private static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		private static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		public Coroutine StartCoroutine(IEnumerator routine){
 			Coroutine co = new Coroutine(routine, this);
@@ -194,7 +194,7 @@ namespace UnityEngine {
 		internal bool Alive { get { return awoken && enabled && !destroyed && gameObject.activeInHierarchy; } }
 
 		internal void Call(string method){
-			string key = GetType().FullName + "." + method;
+			(Type, string) key = (GetType(), method);
 			if(!methods.ContainsKey(key)){
 				methods[key] = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 			}
