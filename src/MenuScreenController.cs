@@ -803,9 +803,8 @@ public class MenuScreenController : SceneController {
 	}
 
 	public void OnCreateManualUserBtnClicked(){
-		// This is an unanchored match, so the name passes if it contains at least one letter or
-		// digit anywhere, such as "a!!".
-		if(Regex.IsMatch(nameInput.text, @"[a-zA-Z0-9]+", RegexOptions.IgnoreCase)){
+		// The whole name must be letters or digits, so "a!!" is refused.
+		if(Regex.IsMatch(nameInput.text, @"^[a-zA-Z0-9]+$", RegexOptions.IgnoreCase)){
 			CreateManualUser();
 		}
 		else{
@@ -1086,9 +1085,6 @@ public class MenuScreenController : SceneController {
 			else{
 				HighScoreService.Instance.GetHighScore(mode, page, LoadHighScoreCallback);
 			}
-			// The page number goes up as soon as the request is sent, before the callback runs, so
-			// the next scroll asks for the following page even if this one fails.
-			page++;
 		}
 		else{
 			highScoreLoading = false;
@@ -1103,10 +1099,11 @@ public class MenuScreenController : SceneController {
 	/// <summary>
 	/// Rows are appended and ranks keep counting from currentScoreRow across pages, so page 2 of
 	/// 20-row pages starts at rank 21. On failure no rows are added and moreDataAvailable stays
-	/// true, so scrolling retries with the next page number.
+	/// true, so scrolling retries the same page; only a page that arrives moves the page number on.
 	/// </summary>
 	public void LoadHighScoreCallback(bool success, List<ScoreData> scores){
 		if(success){
+			page++;
 			// An empty successful page ends paging until a Load*HighScore call sets
 			// moreDataAvailable back to true.
 			if(scores.Count > 0){

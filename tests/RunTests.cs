@@ -50,11 +50,11 @@ public class RunTests : MenuTest {
 		Do("OnCreateManualUserBtnClicked");
 		Assert.Contains("This name is taken.", Screen());
 		Do("ok");
-		Do("set nameInput a!!");
+		Do("set nameInput ben");
 		Do("OnCreateManualUserBtnClicked");
 		Assert.False(menu.nameChangeContainer.activeSelf);
 		Assert.Equal(4, PlayerPrefs.GetInt("UserIDV1", -1));
-		Assert.Equal("a!!", PlayerPrefs.GetString("UserNameV1", null));
+		Assert.Equal("ben", PlayerPrefs.GetString("UserNameV1", null));
 		Assert.Equal(GameMode.DailyRun, ApplicationModel.CurrentGameMode);
 		Assert.Equal(1, Application.loadedLevel);
 	}
