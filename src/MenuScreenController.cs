@@ -237,13 +237,13 @@ public class MenuScreenController : SceneController {
 			// Each login outcome updates the daily run and high score buttons and calls
 			// InitServices. FriendsLoaded decides whether the friends filter is offered.
 			StartCoroutine(loginController.DoLogin(
-				new Action(SocialRegisterFailed),
-				new Action(SocialRegisterSuccess),
-				new Action(SocialLoginFailed),
-				new Action(SocialLoginSuccess),
-				new Action(ManualLoginFailed),
-				new Action(ManualLoginSuccess),
-				new Action(FriendsLoaded)	
+				SocialRegisterFailed,
+				SocialRegisterSuccess,
+				SocialLoginFailed,
+				SocialLoginSuccess,
+				ManualLoginFailed,
+				ManualLoginSuccess,
+				FriendsLoaded	
 			));
 		}
 		else
@@ -285,13 +285,13 @@ public class MenuScreenController : SceneController {
 				startDailyGameBtnAnim.enabled = true;
 
 				StartCoroutine(loginController.DoLogin(
-					new Action(SocialRegisterFailed),
-					new Action(SocialRegisterSuccess),
-					new Action(SocialLoginFailed),
-					new Action(SocialLoginSuccess),
-					new Action(ManualLoginFailed),
-					new Action(ManualLoginSuccess),
-					new Action(FriendsLoaded)	
+					SocialRegisterFailed,
+					SocialRegisterSuccess,
+					SocialLoginFailed,
+					SocialLoginSuccess,
+					ManualLoginFailed,
+					ManualLoginSuccess,
+					FriendsLoaded	
 				));
 			}
 			else{
@@ -1642,7 +1642,7 @@ public class MenuScreenController : SceneController {
 	#endregion
 	public void OnShowAchievementsClicked(){
 		FlurryAnalytics.logEvent ("Achievements - Viewed", false);
-		loginController.HandleShowAchievements(new Action(SocialSwitchSuccess), new Action (SocialSwitchFailed), new Action(FriendsLoaded));
+		loginController.HandleShowAchievements(SocialSwitchSuccess, SocialSwitchFailed, FriendsLoaded);
 	}
 	#region Card Details
 	public void HideCardDetails(){
