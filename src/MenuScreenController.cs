@@ -1073,9 +1073,6 @@ public class MenuScreenController : SceneController {
 
 		yield return new WaitForEndOfFrame();
 
-		// used to log the errorType so we don't need this variable atm.
-		bool success = false;
-
 		// moreDataAvailable only turns false when a page comes back empty, so the end of the list
 		// costs one extra request.
 		if(moreDataAvailable){
