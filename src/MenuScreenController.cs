@@ -962,7 +962,7 @@ public class MenuScreenController : SceneController {
 				uiCardObj.transform.SetParent(cardsTable.transform);
 				// Reset after SetParent because reparenting under a scaled canvas changes
 				// localScale.
-				uiCardObj.transform.localScale = new Vector2(1f, 1f);
+				uiCardObj.transform.localScale = Vector2.one;
 			}
 			cardsActivityIndicator.SetActive(false);
 		});
@@ -1665,7 +1665,7 @@ public class MenuScreenController : SceneController {
 		cardDetailsPanelImage.enabled = true;
 		iTween.ValueTo(this.gameObject,iTween.Hash(
 			"from", 0f, 
-			"to", 0.78431372549019607843137254901961f,
+			"to", 200f / 255f,
 			"time", 0.5f, 
 			"onupdate", "FadeCardDetailsPanel",
 			"oncomplete", "FadeInCardDetailsPanelComplete"));
