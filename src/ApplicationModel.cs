@@ -53,7 +53,7 @@ public static class ApplicationModel {
 	public static class RateApp {
 		public enum RateAppReaction { Yes, AskLater, NeverAgain }
 
-		public static bool AppOpenend(){
+		public static bool AppOpened(){
 			if(PlayerPrefs.GetInt("RateAppAnswered", 0) == 1){
 				return false;
 			}

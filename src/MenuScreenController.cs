@@ -772,9 +772,9 @@ public class MenuScreenController : SceneController {
 		AchievementsService.Init(ApplicationModel.UserInfo);
 		CardsService.Init(ApplicationModel.UserInfo, false);
 
-		bool appOpenend = ApplicationModel.RateApp.AppOpenend();
+		bool appOpened = ApplicationModel.RateApp.AppOpened();
 		
-		if(appOpenend){
+		if(appOpened){
 			rateAppOverlay.SetActive(true);
 			Debug.Log ("Rate me popup time!!!");
 		}
