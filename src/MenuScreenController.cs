@@ -1244,17 +1244,17 @@ public class MenuScreenController : SceneController {
 
 	#region Scroll
 
-	private float nextHighScorePage;
+	private float nextHighScorePageTime;
 	
 
 	public void HighScoreScrollbarValueChanged(){
 		// Fires when the scrollbar is within the bottom 20% (vertical value 1 is top, 0 is
-		// bottom). highScoreLoading blocks overlapping requests and nextHighScorePage allows at
+		// bottom). highScoreLoading blocks overlapping requests and nextHighScorePageTime allows at
 		// most one page request every 2 unscaled seconds. Local scores are one complete list, so
 		// they never page.
-		if(!highScoreLoading && highScoreScrollRect.verticalScrollbar.value <= 0.2f && mode != "local" && Time.unscaledTime > nextHighScorePage ){
+		if(!highScoreLoading && highScoreScrollRect.verticalScrollbar.value <= 0.2f && mode != "local" && Time.unscaledTime > nextHighScorePageTime ){
 			StartCoroutine(StartLoadHighScore(mode));
-			nextHighScorePage = Time.unscaledTime + 2f;
+			nextHighScorePageTime = Time.unscaledTime + 2f;
 		}
 	}
 	
